@@ -121,9 +121,9 @@ namespace GoogleDriveFolderReader
                     {
                         break;
                     }
-                    // Each row must hold at least three "|"-separated fields, otherwise indexing
-                    // parts throws. An "error" row counts as no kind.
-                    parts = line.Split("|");
+                    // Two empty fields are appended, so a row with fewer than three "|"-separated
+                    // fields gets empty ones: an "error" row counts as no kind.
+                    parts = (line + "||").Split("|");
                     named[i, 0] = parts[0];
                     named[i, 1] = parts[1];
                     named[i, 2] = parts[2];
@@ -212,7 +212,7 @@ namespace GoogleDriveFolderReader
                                 // long is taken at once, ahead of any name match.
                                 if (named[i, 1].ToLower().Contains("movie") && (named[i, 1].Length <= 9))
                                 {
-                                    writer.WriteLine(named[i, 0] + "|" + "Video");
+                                    best_id = named[i, 0];
                                     break;
                                 }
                                 // k reaches the name length, but the k < Length check skips that
