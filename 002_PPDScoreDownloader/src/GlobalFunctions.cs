@@ -36,6 +36,7 @@ namespace PPDScore_Downloader
         /// </summary>
         public static void SaveConfig(string[] configurations)
         {
+            Directory.CreateDirectory(APPDATA);
             StreamWriter config = new StreamWriter(APPDATA + @"\PPDScore_Downloader.conf");
             for (int i = 0; i < configurations.Length; i++)
             {

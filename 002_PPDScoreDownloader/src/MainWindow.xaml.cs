@@ -555,7 +555,7 @@ namespace PPDScore_Downloader
             {
                 songs_folder = Environment.ExpandEnvironmentVariables("%USERPROFILE%\\Downloads");
             }
-            System.Diagnostics.Process.Start(songs_folder);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(songs_folder) { UseShellExecute = true });
         }
 
         public void runBatch(string batch)
@@ -1000,7 +1000,7 @@ namespace PPDScore_Downloader
             {
                 try { ButtonSFXPlayer.Play(); } catch { }
             }
-            System.Diagnostics.Process.Start(resultUri.AbsoluteUri);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(resultUri.AbsoluteUri) { UseShellExecute = true });
         }
 
         private bool inTimeProcess = true;
