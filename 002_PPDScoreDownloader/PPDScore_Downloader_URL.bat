@@ -4,7 +4,7 @@ rem Downloads the score at %1, else at the first line of %TEMP%\PPDScore_Downloa
 rem the songs folder, then its video, as the config asks.
 setlocal
 set "PPD_TEMP=%TEMP%\PPDScore_Downloader"
-set "DL=%TEMP%\PPDScore_Downloader\Download"
+set "DL=%PPD_TEMP%\Download"
 if not exist "%DL%" mkdir "%DL%"
 set "URL=%~1"
 if "%URL%"=="" set /p URL=<"%PPD_TEMP%\PPDURL"
