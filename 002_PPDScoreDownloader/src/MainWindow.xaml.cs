@@ -41,6 +41,7 @@ namespace PPDScore_Downloader
             {
                 MessageBox.Show("PPDScore Downloader is already running. Only one instance of this application is allowed.");
                 Application.Current.Shutdown();
+                return;
             }
                 InitializeComponent();
                 start_process();
@@ -196,12 +197,12 @@ namespace PPDScore_Downloader
                 else if (i == 12)
                 {
                     line = line.Substring(7);
-                    this.Width = int.Parse(line);
+                    this.Width = double.Parse(line);
                 }
                 else if (i == 13)
                 {
                     line = line.Substring(8);
-                    this.Height = int.Parse(line);
+                    this.Height = double.Parse(line);
                 }
             }
             s.Close();

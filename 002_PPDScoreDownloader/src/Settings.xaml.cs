@@ -317,10 +317,10 @@ namespace PPDScore_Downloader
             string replace = this.replace.IsChecked.ToString().ToLower();
             // Volume is truncated toward zero, e.g. 29.7 becomes 29.
             int volume = (int)(double.Parse(parent.volumeSlider.Value.ToString()));
-            // int.Parse throws if the window size is fractional (e.g. "700.5"), so this relies on
-            // whole-number window sizes.
-            int width = int.Parse(parent.Width.ToString());
-            int height = int.Parse(parent.Height.ToString());
+            // The window size is kept as it is, fractions too (e.g. "700.5"), as Window_Closing
+            // saves it; setToggle reads it back as a double.
+            double width = parent.Width;
+            double height = parent.Height;
             string mute = parent.muteMusic.IsChecked.ToString().ToLower();
             string song_folder = null;
             // With no folder picked this session, the stored global value is written back; if that
