@@ -35,7 +35,7 @@ namespace GoogleDriveFolderReader
                 string line;
                 string id;
                 string name;
-                string name_len;
+                string kind;
 
                 int position; //Used to cut off code in order to get rest
                 for (int i = 0; i <= count; i++)
@@ -62,17 +62,16 @@ namespace GoogleDriveFolderReader
                             line = line.Substring(position);
 
                             name = line.Substring(line.IndexOf("aria-label") + 12);
-                            name_len = name;
-                            name_len = name.Substring(0, name.IndexOf("\""));
+                            kind = name.Substring(0, name.IndexOf("\""));
                             name = name.Substring(name.IndexOf("aria-label") + 12);
                             name = name.Substring(0, name.IndexOf("\""));
-                            // name_len holds the text after the first aria-label value up to its
-                            // closing quote; dropping the name and one more character leaves the
-                            // kind. Example: "Song.mp3 Audio" gives name "Song.mp3" and kind
+                            // kind first holds the first aria-label value up to its closing
+                            // quote; dropping the name and one more character leaves the kind.
+                            // Example: "Song.mp3 Audio" gives name "Song.mp3" and kind
                             // "Audio".
-                            name_len = name_len.Substring(name.Length + 1);
+                            kind = kind.Substring(name.Length + 1);
 
-                            writer.WriteLine(id + "|" + name + "|" + name_len);
+                            writer.WriteLine(id + "|" + name + "|" + kind);
                         }
                         while (line.Contains("data-id"));
                     }
