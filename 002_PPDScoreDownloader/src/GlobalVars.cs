@@ -6,10 +6,10 @@ namespace PPDScore_Downloader
     public static class GlobalVars
     {
         /// <summary>
-        /// Holds the songs folder chosen in the settings window; stays null until a folder is
-        /// picked there.
+        /// Holds the songs folder, read from the config at start and changed in the settings
+        /// window.
         /// </summary>
-        public static string score_name = null;
+        public static string songs_folder = null;
         /// <summary>
         /// Config and license paths are all built from this per-user folder under %APPDATA%.
         /// </summary>

@@ -161,7 +161,7 @@ namespace PPDScore_Downloader
                 else if (i == 1)
                 {
                     line = line.Substring(14);
-                    GlobalVars.score_name = line;
+                    GlobalVars.songs_folder = line;
                 }
                 else if (i == 3)
                 {
@@ -178,15 +178,15 @@ namespace PPDScore_Downloader
                 else if (i == 11)
                 {
                     line = line.Substring(8);
-                    int tmpIntForParse = 30;
+                    int volume = 30;
                     if (Int32.TryParse(line, out _))
                     {
-                        tmpIntForParse = Int32.Parse(line);
+                        volume = Int32.Parse(line);
                     }
                     WMPmusic.URL = musicName;
                     WMPmusic.settings.setMode("loop", true);
-                    this.volumeSlider.Value = tmpIntForParse;
-                    WMPmusic.settings.volume = tmpIntForParse;
+                    this.volumeSlider.Value = volume;
+                    WMPmusic.settings.volume = volume;
                     WMPmusic.controls.stop();
 
                     if (muteMusic.IsChecked.Equals(false))

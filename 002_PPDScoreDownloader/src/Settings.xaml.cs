@@ -327,11 +327,11 @@ namespace PPDScore_Downloader
             // is also null, the line becomes "songs-folder: " with nothing after it.
             if (song_folder_dialog_name == null)
             {
-                song_folder = GlobalVars.score_name;
+                song_folder = GlobalVars.songs_folder;
             }
             else {
                 song_folder = song_folder_dialog_name;
-                GlobalVars.score_name = song_folder;
+                GlobalVars.songs_folder = song_folder;
             }
             // Index-to-text mapping mirrors setToggle. Index -1 (no selection) and 0 both save as
             // "best" and "default".
@@ -391,7 +391,7 @@ namespace PPDScore_Downloader
 
             // Line order and keys must match LoadConfig, SaveDefaultConfig and the Substring
             // offsets in setToggle.
-            string[] DEFAULT_DATA =
+            string[] configurations =
             {
                 "songs-folder: " + song_folder,
                 "replace: " + replace,
@@ -407,7 +407,7 @@ namespace PPDScore_Downloader
                 "width: " + width,
                 "height: " + height
             };
-            GlobalFunctions.SaveConfig(DEFAULT_DATA);
+            GlobalFunctions.SaveConfig(configurations);
             Close();
         }
 
