@@ -19,14 +19,14 @@ namespace PPDScore_Downloader
         /// </summary>
         public static string[] LoadConfig()
         {
-            StreamReader PPDConfig = new StreamReader(APPDATA + @"\PPDScore_Downloader.conf");
+            StreamReader config = new StreamReader(PPDConfig);
             int CONFIGLINES = 13;
             string[] current_configurations = new string[CONFIGLINES];
             for (int i = 0; i < CONFIGLINES; i++)
             {
-                current_configurations[i] = PPDConfig.ReadLine();
+                current_configurations[i] = config.ReadLine();
             }
-            PPDConfig.Close();
+            config.Close();
             return current_configurations;
         }
 
@@ -37,7 +37,7 @@ namespace PPDScore_Downloader
         public static void SaveConfig(string[] configurations)
         {
             Directory.CreateDirectory(APPDATA);
-            StreamWriter config = new StreamWriter(APPDATA + @"\PPDScore_Downloader.conf");
+            StreamWriter config = new StreamWriter(PPDConfig);
             for (int i = 0; i < configurations.Length; i++)
             {
                 config.WriteLine(configurations[i]);

@@ -469,7 +469,7 @@ namespace PPDScore_Downloader
                 () =>
                 {
                     runBatch(batch);
-                    StreamReader s = new StreamReader(Environment.ExpandEnvironmentVariables(TEMP + "\\search_scores.txt"));
+                    StreamReader s = new StreamReader(TEMP + "\\search_scores.txt");
                     int max_x = 10;
                     string line = null;
                     string scores = "";
@@ -548,7 +548,7 @@ namespace PPDScore_Downloader
             {
                 try { ButtonConfigSFXPlayer.Play(); } catch { }
             }
-            StreamReader s = new StreamReader(GlobalVars.APPDATA + "\\PPDScore_Downloader.conf");
+            StreamReader s = new StreamReader(PPDConfig);
             songs_folder = s.ReadLine(); s.Close();
             songs_folder = songs_folder.Substring(14);
             
@@ -861,7 +861,7 @@ namespace PPDScore_Downloader
                 line = s.ReadLine();
                 if (line is null && result == "")
                 {
-                    max_x = i-(1);
+                    max_x = i - 1;
                     x = 0;
                 }
                 else if (i == x)
@@ -965,7 +965,7 @@ namespace PPDScore_Downloader
                 line = s.ReadLine();
                 if (line is null && result == "")
                 {
-                    max_x = i-(1);
+                    max_x = i - 1;
                     num = 0;
                 }
                 else if (i == num)
@@ -1033,12 +1033,12 @@ namespace PPDScore_Downloader
 
         private void volumeSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            WMPmusic.settings.volume = (int)double.Parse(volumeSlider.Value.ToString());
+            WMPmusic.settings.volume = (int)volumeSlider.Value;
         }
 
         private void volumeSlider_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            int volumeValue = (int)double.Parse(volumeSlider.Value.ToString());
+            int volumeValue = (int)volumeSlider.Value;
             string[] temp_data = GlobalFunctions.LoadConfig();
             temp_data[10] = String.Format("volume: {0}", volumeValue);
             GlobalFunctions.SaveConfig(temp_data);

@@ -44,12 +44,12 @@ namespace PPDScore_Downloader
         /// </summary>
         private void setToggle()
         {
-            StreamReader PPDConfig = new StreamReader(GlobalVars.PPDConfig);
+            StreamReader config = new StreamReader(PPDConfig);
             int CONFIGLINES = 10;
             string parsedLine = "";
             for (int i = 1; i <= CONFIGLINES; i++)
             {
-                parsedLine = PPDConfig.ReadLine();
+                parsedLine = config.ReadLine();
                 if (i == 2)
                 {
                     // Each Substring offset equals the length of its line's "key: " prefix, e.g.
@@ -185,7 +185,7 @@ namespace PPDScore_Downloader
                     }
                 }
             }
-            PPDConfig.Close();
+            config.Close();
         }
 
         private void setBackground()
@@ -316,7 +316,7 @@ namespace PPDScore_Downloader
             string name_score = this.name_score.IsChecked.ToString().ToLower();
             string replace = this.replace.IsChecked.ToString().ToLower();
             // Volume is truncated toward zero, e.g. 29.7 becomes 29.
-            int volume = (int)(double.Parse(parent.volumeSlider.Value.ToString()));
+            int volume = (int)parent.volumeSlider.Value;
             // The window size is kept as it is, fractions too (e.g. "700.5"), as Window_Closing
             // saves it; setToggle reads it back as a double.
             double width = parent.Width;
