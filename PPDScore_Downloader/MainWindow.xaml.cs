@@ -527,8 +527,8 @@ namespace PPDScore_Downloader
                 {
                     try { ButtonPageSFXPlayer.Play(); } catch { }
                 }
-                Settings f2 = new Settings(this);
-                f2.Show();
+                Settings settings = new Settings(this);
+                settings.Show();
             }
             else
             {
